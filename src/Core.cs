@@ -421,7 +421,7 @@ namespace Trainer
                 bool wantIch = On(Opt.Ichigeki) && c.me == 0;
                 // skips only when the option is off and was[] no longer marks it on. The frame
                 // after unchecking still gets through and writes false.
-                if (!wantIch && !was[Opt.Ichigeki]) return;
+                if (!On(Opt.Ichigeki) && !was[Opt.Ichigeki]) return;
                 var key = ReflectionAccess.SGet(c.global, "<key>k__BackingField");
                 var gKey = key != null ? ReflectionAccess.Get(key, "<gKey>k__BackingField") as Array : null;
                 if (gKey != null && gKey.Length > 0 && gKey.GetValue(0) != null)
