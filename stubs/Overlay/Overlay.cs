@@ -37,7 +37,7 @@ namespace Trainer
                 var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (w.Length == 0) continue;
                 try { Run(s, w); }
-                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is OverflowException)
+                catch (SystemException) // an unknown word, a missing or bad number, a field or fight that isn't there
                 {
                     Console.WriteLine(Usage);
                     continue;

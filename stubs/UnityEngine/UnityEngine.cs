@@ -23,10 +23,7 @@ namespace UnityEngine
         }
     }
 
-    public class Component : Object
-    {
-        public GameObject gameObject { get; internal set; }
-    }
+    public class Component : Object { }
 
     public class MonoBehaviour : Component { }
 
@@ -34,13 +31,13 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> Live = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
-        public string name { get; set; }
 
-        public GameObject(string name) { this.name = name; Live.Add(this); }
+        // the name only labels the object in the engine's editor, which this stand-in lacks.
+        public GameObject(string name) { Live.Add(this); }
 
         public T AddComponent<T>() where T : Component, new()
         {
-            var c = new T { gameObject = this };
+            var c = new T();
             components.Add(c);
             return c;
         }
