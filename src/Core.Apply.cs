@@ -45,10 +45,10 @@ namespace Trainer
         static unsafe void Apply(bool late)
         {
             BlockAchievements();
-            Ctx c;
+            Ctx c = new Ctx();
             bool inFight = false;
             try { inFight = GetCtx(out c); }
-            catch (Exception e) { c = new Ctx(); Err("Contexto", e); }
+            catch (Exception e) { Err("Contexto", e); }
             if (!inFight)
             {
                 // that fight's objects are gone: nothing to write back into them.
