@@ -310,7 +310,7 @@ namespace Trainer
         public static unsafe void Frame(bool late)
         {
             // before Init, S is null and frames do nothing.
-            if ((IntPtr)S == IntPtr.Zero) return;
+            if (S == null) return;
             // only Update stamps the time. Tick uses it to run Apply itself when Unity hasn't
             // called Update for 0.25 s.
             if (!late) { lastFrame = Time.frameCount; lastFrameTime = Time.realtimeSinceStartup; }
@@ -320,7 +320,7 @@ namespace Trainer
         /// <summary>Heartbeat from the overlay: detects whether the late hook is still alive.</summary>
         public static unsafe void Tick()
         {
-            if ((IntPtr)S == IntPtr.Zero) return;
+            if (S == null) return;
             (*S).alive++;
             // apply only if Unity has not driven Frame() recently.
             if (Time.realtimeSinceStartup - lastFrameTime > 0.25f) Apply(false);
