@@ -9,14 +9,14 @@ namespace Trainer
 
         // ------------------------ menu commands -------------------------
 
-        static unsafe bool On(int i) { return (*S).OnFlags[i] != 0; }
-        static unsafe float Val(int i) { return (*S).val[i]; }
+        static unsafe bool On(int i) { return S->OnFlags[i] != 0; }
+        static unsafe float Val(int i) { return S->val[i]; }
 
         /// <summary>takes one press: press[i] goes back to 0, so one press acts once.</summary>
         static unsafe bool Pressed(int i)
         {
-            if ((*S).press[i] == 0) return false;
-            (*S).press[i] = 0;
+            if (S->press[i] == 0) return false;
+            S->press[i] = 0;
             return true;
         }
 
@@ -24,8 +24,8 @@ namespace Trainer
 
         static unsafe void Msg(string es, string en)
         {
-            Put((*S).msg, 160, Es ? es : en);
-            (*S).msgSeq++;
+            Put(S->msg, 160, Es ? es : en);
+            S->msgSeq++;
         }
 
         /// <summary>
@@ -36,8 +36,8 @@ namespace Trainer
             float now = Time.realtimeSinceStartup;
             if (now < nextErr) return;
             nextErr = now + 1f;
-            Put((*S).err, 300, tag + ": " + e.Message);
-            (*S).errSeq++;
+            Put(S->err, 300, tag + ": " + e.Message);
+            S->errSeq++;
         }
 
         // ---------------------------- frame -----------------------------
@@ -52,13 +52,13 @@ namespace Trainer
             if (!inFight)
             {
                 // that fight's objects are gone: nothing to write back into them.
-                (*S).inGame = 0;
+                S->inGame = 0;
                 foreach (var f in Forcers) f.Forget();
                 return;
             }
 
-            (*S).inGame = 1;
-            (*S).mode = c.mode;
+            S->inGame = 1;
+            S->mode = c.mode;
             // Every runs on both passes, so what the game wrote in its own Update is put back in
             // LateUpdate.
             Every(c);
@@ -70,10 +70,10 @@ namespace Trainer
                 for (int i = 0; i < Opt.Count; i++) was[i] = On(i);
             }
             Safe("Estado", () => {
-                (*S).myHp = Hp(c, c.me);
-                (*S).foeHp = Hp(c, c.foe);
-                (*S).myChaos = ReflectionAccess.GetI(c.States[c.me], "Chaos");
-                (*S).timer = c.gauge2 != null ? ReflectionAccess.GetI(c.gauge2, "fgTime") : 0;
+                S->myHp = Hp(c, c.me);
+                S->foeHp = Hp(c, c.foe);
+                S->myChaos = ReflectionAccess.GetI(c.States[c.me], "Chaos");
+                S->timer = c.gauge2 != null ? ReflectionAccess.GetI(c.gauge2, "fgTime") : 0;
             });
         }
 

@@ -207,7 +207,7 @@ namespace Trainer
             public int mode, me, foe;
         }
 
-        static unsafe bool Es { get { return (*S).lang == 0; } }
+        static unsafe bool Es { get { return S->lang == 0; } }
 
         static unsafe void Put(char* dst, int cap, string s)
         {
@@ -225,8 +225,8 @@ namespace Trainer
             S = (Shared*)shared;
             // clears was[] so a new Init starts with no option seen as previously on.
             for (int i = 0; i < was.Length; i++) was[i] = false;
-            (*S).alive = 1;
-            (*S).solo = 1;
+            S->alive = 1;
+            S->solo = 1;
 
             // hideFlags on the runner so Unity doesn't show or save it
             try
@@ -321,7 +321,7 @@ namespace Trainer
         public static unsafe void Tick()
         {
             if (S == null) return;
-            (*S).alive++;
+            S->alive++;
             // apply only if Unity has not driven Frame() recently.
             if (Time.realtimeSinceStartup - lastFrameTime > 0.25f) Apply(false);
         }
